@@ -75,7 +75,7 @@ public class Collider2D : Component
     // How far the other box, moved by offset, overlaps this one on each axis.
     internal Vector2 Overlap(Collider2D other, Vector2 offset)
     {
-        Vector2 d = transform.position + -other.transform.position + -offset;
+        Vector2 d = transform.position - other.transform.position - offset;
         return new((size.x + other.size.x) / 2 - Mathf.Abs(d.x), (size.y + other.size.y) / 2 - Mathf.Abs(d.y));
     }
 }
@@ -133,7 +133,7 @@ public class Rigidbody2D : Component
             }
             Collision2D collision = new() { relativeVelocity = velocity };
             // Pushed back out on the axis of least overlap, where it stops.
-            Vector2 at = other.transform.position, away = transform.position + -at, reach = (Box.size + other.size) * 0.5f;
+            Vector2 at = other.transform.position, away = transform.position - at, reach = (Box.size + other.size) * 0.5f;
             if (overlap.x < overlap.y)
                 (transform.position.x, velocity.x) = (at.x + Mathf.Sign(away.x) * reach.x, 0);
             else
@@ -197,6 +197,7 @@ public struct Vector2
     public static Vector2 operator *(float d, Vector2 v) => v * d;
     public static Vector2 operator -(Vector2 v) => v * -1;
     public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
+    public static Vector2 operator -(Vector2 a, Vector2 b) => a + -b;
 
     public override string ToString() => $"({x:F2}, {y:F2})";
 }
