@@ -38,6 +38,7 @@ public class PlayerController : MonoBehaviour
             // Casts the body 0.015 units down into a one-slot buffer; only the nearest hit is
             // checked.
             rb.Cast(Vector2.down, hits, 0.015f);
+            grounded = false;
             // Landing is ignored while jumping, so the ground under the take-off frame does not
             // reset the jump.
             if (!jumping && hits[0] && hits[0].transform.TryGetComponent(out Tag tag) && tag.tags.Contains(Tag.Tags.Solid))

@@ -38,6 +38,8 @@ public class GameTests
         Assert.Equal(1.5f, Body.gravityScale);
         Program.Play("1");
         Assert.Equal(3, Body.gravityScale);
+        Program.Play("60");
+        Body.transform.position = new Vector2(0, 3);
         Program.Play("1 Space");
         Assert.True(Body.velocity.y < 9);
     }
