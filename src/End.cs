@@ -29,8 +29,8 @@ public class End : MonoBehaviour
         {
             text.text = prefixText + "\n" + seconds.ToString("f2") + "s";
         }
-            // Stops the run timer and hides its text while this screen is shown.
-            Timer.instance.active = false;
+        // Stops the run timer and hides its text while this screen is shown.
+        Timer.instance.active = false;
     }
     public void NextLevel()
     {
