@@ -137,13 +137,13 @@ public class PlayerController : MonoBehaviour
         state = State.dashing;
         grounded = false;
         rb.gravityScale = 0;
-        rb.velocity =  Vector2.zero;
+        rb.velocity = Vector2.zero;
         animator.SetFloat("DashOffset", dashOffset / 8);
         animator.SetBool("Dashing", true);
         animator.SetBool("HasDashed", true);
         // The body hangs frozen for dashDelay before moving.
         yield return new WaitForSeconds(dashDelay);
-        rb.velocity = dashSpeed * new Vector2(direction.x, direction.y);
+        rb.velocity = dashSpeed * direction;
         yield return new WaitForSeconds(dashTime);
         state = State.normal;
         rb.gravityScale = gravity;
